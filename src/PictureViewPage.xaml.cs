@@ -1,0 +1,40 @@
+/*
+ * Shows one saved picture at full size. OnNavigatedTo reads the filename query value that
+ * MainPage.Image_Tap sends and takes the first media-library picture with that Name. It decodes
+ * that picture into a BitmapImage and sets it as the page's image source.
+ */
+using System.Linq;
+using Microsoft.Phone.Controls;
+using System.Windows;
+using System.Windows.Navigation;
+using Microsoft.Xna.Framework.Media;
+using System.Windows.Media.Imaging;
+
+namespace SelfTimer
+{
+    public partial class PictureViewPage : PhoneApplicationPage
+    {
+        public PictureViewPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            string fileName = "";
+            NavigationContext.QueryString.TryGetValue("filename", out fileName);
+
+            BitmapImage bmp = new BitmapImage();
+            MediaLibrary lib = new MediaLibrary();
+            // The lookup scans every library picture, and ElementAtOrDefault(0) takes the first
+            // match. MainPage builds names from a GUID, so one match is expected.
+            Picture pic = lib.Pictures.Where(p => p.Name == fileName).ElementAtOrDefault(0);
+
+            bmp.SetSource(pic.GetImage());
+
+            image.Source = bmp;
+
+            base.OnNavigatedTo(e);
+        }
+    }
+}
