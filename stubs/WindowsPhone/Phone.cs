@@ -6,10 +6,10 @@
  * boxes, page changes, Launching and Closing.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -78,7 +78,7 @@ namespace WindowsPhone
                     else Output("no button " + argument);
                     break;
                 case "tap":
-                    UIElement element = Shown(Page).FirstOrDefault(e => e.Shows == argument);
+                    UIElement element = Shown(Page).Select(s => s.Element).FirstOrDefault(e => e.Shows == argument);
                     if (element == null) Output("nothing shows " + argument);
                     for (; element != null; element = element.Parent) Dispatcher.Run(element.RaiseTap);
                     break;
@@ -98,21 +98,12 @@ namespace WindowsPhone
         }
 
         /// <summary>The shown page, a line per shown element, indented by its depth.</summary>
-        public static string Screen()
-        {
-            if (Application.Current.RootVisual == null) return "(splash screen)";
-            var screen = new StringBuilder();
-            void Print(UIElement e, int depth)
-            {
-                screen.Append(' ', depth * 2).Append(e.GetType().Name)
-                    .Append(e is FrameworkElement { Name: not null } f ? " " + f.Name : "").AppendLine(e.Describe());
-                foreach (UIElement child in e.VisualChildren().Where(c => c.Visibility == Visibility.Visible)) Print(child, depth + 1);
-            }
-            Print(Page, 0);
-            return screen.ToString().TrimEnd();
-        }
+        public static string Screen() => Application.Current.RootVisual == null ? "(splash screen)" : string.Join("\n",
+            Shown(Page).Select(s => new string(' ', s.Depth * 2) + s.Element.GetType().Name
+                + (s.Element is FrameworkElement { Name: not null } f ? " " + f.Name : "") + s.Element.Describe()));
 
-        static System.Collections.Generic.IEnumerable<UIElement> Shown(UIElement e) =>
-            new[] { e }.Concat(e.VisualChildren().Where(c => c.Visibility == Visibility.Visible).SelectMany(Shown));
+        /// <summary>The element and each of its children, down the tree, that is not collapsed.</summary>
+        static IEnumerable<(UIElement Element, int Depth)> Shown(UIElement e, int depth = 0) =>
+            new[] { (e, depth) }.Concat(e.VisualChildren().Where(c => c.Visibility == Visibility.Visible).SelectMany(c => Shown(c, depth + 1)));
     }
 }

@@ -54,7 +54,8 @@ namespace System.Windows
                 if (e != null)
                     e.AddEventHandler(o, Delegate.CreateDelegate(e.EventHandlerType, root,
                         root.GetType().GetMethod(a.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)));
-                else if (p == null) { }
+                else if (p == null)
+                    continue;
                 else if (a.Value.StartsWith("{Binding"))
                     ((FrameworkElement)o).Bind(new Binding((FrameworkElement)o, p, a.Value.Trim('{', '}').Substring(7).Trim().Replace("Path=", "")));
                 else if (a.Value.StartsWith("{StaticResource"))
