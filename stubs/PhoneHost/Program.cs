@@ -26,8 +26,9 @@ try
     Phone.Launch(typeof(SelfTimer.App).Assembly);
     while (true)
     {
-        Phone.Advance(clock.Elapsed - moved);
-        moved += clock.Elapsed - moved;
+        TimeSpan now = clock.Elapsed;
+        Phone.Advance(now - moved);
+        moved = now;
         if (clock.Elapsed < waitUntil)
             Thread.Sleep(10);
         else if (commands.TryTake(out string command, 10))

@@ -40,7 +40,7 @@ namespace WindowsPhone
 
         static PhoneApplicationPage Page => frame.Content as PhoneApplicationPage;
 
-        /// <summary>Starts the app in the given assembly as a new process of it would start.</summary>
+        /// <summary>Starts the app in the given assembly as a new process of it does.</summary>
         public static Application Launch(Assembly app)
         {
             Dispatcher.Clear();
