@@ -30,9 +30,9 @@ namespace WindowsPhone
         internal static string Storage => Directory.CreateDirectory(
             Environment.GetEnvironmentVariable("PHONE_STORAGE") ?? Path.Combine(Path.GetTempPath(), "phone-storage")).FullName;
 
+        /// <summary>Reads the rest of the stream from where it stands, as the phone's readers do.</summary>
         internal static byte[] ReadAll(Stream stream)
         {
-            if (stream.CanSeek) stream.Position = 0;
             var copy = new MemoryStream();
             stream.CopyTo(copy);
             return copy.ToArray();
