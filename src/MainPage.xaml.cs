@@ -277,6 +277,8 @@ namespace SelfTimer
                 BitmapImage bmp = new BitmapImage();
                 // DelayCreation defers decoding until a history image is actually displayed.
                 bmp.CreateOptions = BitmapCreateOptions.DelayCreation;
+                // The camera-roll save read the stream to its end, so it is read again from the start.
+                e.ImageStream.Seek(0, System.IO.SeekOrigin.Begin);
                 bmp.SetSource(e.ImageStream);
 
 
