@@ -212,16 +212,18 @@ namespace SelfTimer.Tests
             screen = Do("back");
             Assert.StartsWith("MainPage", screen);
             Assert.Contains("TextBlock \"Camera initialized.\"", screen);
+
+            File.Delete(Path.Combine(storage, "CameraRoll", name));
+            Assert.Contains("Image image 0 bytes", Do("tap " + name));
         }
 
         [Fact]
         public void Exception_in_a_handler_is_marked_handled_and_the_app_goes_on()
         {
             App app = Start();
-            // PictureViewPage.OnNavigatedTo throws for a picture that is not in the library.
-            app.RootFrame.Dispatcher.BeginInvoke(() => app.RootFrame.Navigate(new Uri("/PictureViewPage.xaml?filename=missing.jpg", UriKind.Relative)));
+            app.RootFrame.Dispatcher.BeginInvoke(() => throw new InvalidOperationException());
 
-            Assert.StartsWith("MainPage", Do("wait 0", "back"));
+            Assert.StartsWith("MainPage", Do("wait 0"));
             Assert.Contains("Button btn_seconds \"20\"", Do("click btn_seconds"));
         }
     }
