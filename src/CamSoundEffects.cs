@@ -63,7 +63,10 @@ namespace SelfTimer
             try
             {
                 StreamResourceInfo sri = Application.GetResourceStream(new Uri(SoundFilePath, UriKind.Relative));
-                return SoundEffect.FromStream(sri.Stream);
+                using (System.IO.Stream stream = sri.Stream)
+                {
+                    return SoundEffect.FromStream(stream);
+                }
             }
             catch (NullReferenceException)
             {

@@ -303,6 +303,8 @@ namespace SelfTimer
         private void PlayCapturedAnimation()
         {
             Storyboard s = (Storyboard)Resources["CapturedAnimation"];
+            // The storyboard is shared by every capture; removing s_Completed first keeps one handler.
+            s.Completed -= s_Completed;
             s.Completed += new EventHandler(s_Completed);
             s.Begin();
         }
