@@ -47,7 +47,7 @@ namespace Microsoft.Phone.Controls
                 NavigationFailed?.Invoke(this, new NavigationFailedEventArgs { Uri = source });
                 return false;
             }
-            Type type = Application.Current.GetType().Assembly.GetType((string)xaml.Attribute(XNamespace.Get("http://schemas.microsoft.com/winfx/2006/xaml") + "Class"));
+            Type type = Application.Current.GetType().Assembly.GetType((string)xaml.Attribute(Xaml.X + "Class"));
             var page = (PhoneApplicationPage)Activator.CreateInstance(type);
             page.Uri = source;
             page.NavigationService = new NavigationService(this);

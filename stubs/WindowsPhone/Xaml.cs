@@ -16,7 +16,7 @@ namespace System.Windows
 {
     internal static class Xaml
     {
-        static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
+        internal static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
 
         internal static XElement Read(Assembly assembly, string path)
         {
