@@ -21,11 +21,11 @@ namespace SelfTimer
         {
             Sounds = new Dictionary<CamSounds, SoundEffect>();
 
-            Type Enum = typeof(CamSounds);
+            Type enumType = typeof(CamSounds);
 
-            if (Enum.IsEnum)
+            if (enumType.IsEnum)
             {
-                var fields = Enum.GetFields();
+                var fields = enumType.GetFields();
 
                 foreach (var item in fields)
                 {
@@ -34,7 +34,7 @@ namespace SelfTimer
                         // When the resource is missing, LoadSound returns null, so the key is
                         // still added, with a null value.
                         SoundEffect se = LoadSound("sounds/" + item.Name + ".wav");
-                        Sounds.Add((CamSounds)System.Enum.Parse(Enum, item.Name, false), se);
+                        Sounds.Add((CamSounds)Enum.Parse(enumType, item.Name, false), se);
                     }
                 }
             }
@@ -48,15 +48,13 @@ namespace SelfTimer
                     // Exceptions from the update are swallowed, so the timer keeps ticking.
                     FrameworkDispatcher.Update();
                 }
-                catch {} ;
+                catch {}
             };
             frame.Start();
 
         }
 
         private Dictionary<CamSounds, SoundEffect> Sounds;
-
-        private static EventHandler h;
 
         private SoundEffect LoadSound(string SoundFilePath)
         {
